@@ -159,9 +159,8 @@ public class Level
     // The floor runs from a wall on the left to a ledge at x = 14, with a low fence at x = -2 that
     // the enemy turns at and the player jumps over. The ladder at x = 3.5 to 4.5 climbs to an upper
     // floor at y = 3, with the off-ladder marker above it.
-    public static Level Build()
+    public static void Terrain()
     {
-        var level = new Level();
         Box("Floor", -10, -1, 24, 1, Ground);
         Box("Wall", -11, -1, 1, 6, Ground);
         Box("Fence", -2, 0, 0.5f, 1, Ground);
@@ -170,7 +169,12 @@ public class Level
         Box("Upper floor", 4.5f, 2.5f, 4.5f, 0.5f, Ground);
         Box("Off-ladder marker", 3.5f, 4.2f, 1, 0.2f, OffLadder, true);
         Box("Camera cue zone", -9, 0, 2, 3, 0, true).gameObject.AddComponent<CameraCueZone>().zoomLevel = 3;
+    }
 
+    public static Level Build()
+    {
+        var level = new Level();
+        Terrain();
         level.player = Player(-6, 1.5f);
         level.game = Managers(level.player);
         level.enemy = Enemy(1, 0.5f);

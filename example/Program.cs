@@ -37,16 +37,22 @@ public static class Program
                 case "attack": level.bertha.Attack(); break;
                 default: Console.WriteLine(Help); continue;
             }
-            CF2Input.SetAxis("Horizontal", x);
-            CF2Input.SetAxis("Vertical", y);
-            for (int i = 0; i < frames; i++) EngineLoop.Frame(1 / 60f);
-            CF2Input.SetAxis("Horizontal", 0);
-            CF2Input.SetAxis("Vertical", 0);
+            Play(frames, x, y);
             Console.WriteLine(Status(level));
         }
     }
 
-    static string Animation(Component owner)
+    // Holds the input for the given frames of 1/60 s, then lets go.
+    public static void Play(int frames, float x = 0, float y = 0)
+    {
+        CF2Input.SetAxis("Horizontal", x);
+        CF2Input.SetAxis("Vertical", y);
+        for (int i = 0; i < frames; i++) EngineLoop.Frame(1 / 60f);
+        CF2Input.SetAxis("Horizontal", 0);
+        CF2Input.SetAxis("Vertical", 0);
+    }
+
+    public static string Animation(Component owner)
     {
         var state = owner.GetComponent<SkeletonAnimation>().state;
         string Name(int track) => state.GetCurrent(track)?.animation.Name ?? "-";

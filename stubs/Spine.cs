@@ -61,7 +61,9 @@ namespace Spine
 
         public AnimationState(SkeletonData data) { this.data = data; }
 
-        public TrackEntry GetCurrent(int track) => current.GetValueOrDefault(track);
+        // The empty animation counts as nothing playing.
+        public TrackEntry GetCurrent(int track) =>
+            current.TryGetValue(track, out var entry) && entry.animation.Name != Empty ? entry : null;
 
         public TrackEntry SetAnimation(int track, string name, bool loop)
         {
@@ -71,13 +73,13 @@ namespace Spine
 
         public TrackEntry AddAnimation(int track, string name, bool loop, float delay)
         {
-            if (GetCurrent(track) == null) return name == Empty ? null : SetAnimation(track, name, loop);
-            var entry = new TrackEntry { animation = name == Empty ? new Animation(Empty) : data.FindAnimation(name), Loop = loop, Delay = delay };
+            if (!current.ContainsKey(track)) return name == Empty ? null : SetAnimation(track, name, loop);
+            var entry = new TrackEntry { animation = name == Empty ? new Animation(Empty) { Duration = 0 } : data.FindAnimation(name), Loop = loop, Delay = delay };
             Queue(track).Enqueue(entry);
             return entry;
         }
 
-        // The empty animation ends whatever plays on the track when it is reached.
+        // The empty animation ends what plays on the track when it is reached.
         public TrackEntry AddEmptyAnimation(int track, float mixDuration, float delay) => AddAnimation(track, Empty, false, delay);
 
         public void ClearTrack(int track)
@@ -99,27 +101,32 @@ namespace Spine
             var entry = current[track];
             float before = entry.TrackTime, after = before + delta, duration = entry.animation.Duration;
             entry.TrackTime = after;
-            for (int loop = (int)(before / duration); loop * duration <= after && (entry.Loop || loop == 0); loop++)
+            bool completed = false;
+            if (duration > 0)
             {
-                foreach (var e in entry.animation.events)
+                for (int loop = (int)(before / duration); loop * duration <= after && (entry.Loop || loop == 0); loop++)
                 {
-                    float time = loop * duration + e.Time;
-                    if (time > before && time <= after) Event?.Invoke(entry, e);
+                    foreach (var e in entry.animation.events)
+                    {
+                        float time = loop * duration + e.Time;
+                        if (time > before && time <= after) Event?.Invoke(entry, e);
+                    }
                 }
+                // Every loop of a looping animation completes; a one-shot completes once.
+                completed = entry.Loop ? (int)(after / duration) > (int)(before / duration) : before < duration && after >= duration;
+                if (completed) Complete?.Invoke(entry);
             }
-            // Every loop of a looping animation completes; a one-shot completes once.
-            bool completed = entry.Loop ? (int)(after / duration) > (int)(before / duration) : before < duration && after >= duration;
-            if (completed) Complete?.Invoke(entry);
-            if (GetCurrent(track) != entry || Queue(track).Count == 0) return;
+            if (current.GetValueOrDefault(track) != entry) return;
+            if (Queue(track).Count == 0)
+            {
+                if (duration == 0) current.Remove(track);
+                return;
+            }
 
             // A delay over 0 counts from the start of this entry; 0 waits until it ends.
             var next = Queue(track).Peek();
             if (next.Delay > 0 ? after >= next.Delay : completed || (!entry.Loop && after >= duration))
-            {
-                Queue(track).Dequeue();
-                if (next.animation.Name == Empty) current.Remove(track);
-                else current[track] = next;
-            }
+                current[track] = Queue(track).Dequeue();
         }
     }
 }
