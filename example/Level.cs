@@ -157,8 +157,8 @@ public class Level
     }
 
     // The floor runs from a wall on the left to a ledge at x = 14, with a low fence at x = -2 that
-    // the enemy turns at and the player jumps over. The ladder at x = 3.5 to 4.5 climbs to an upper
-    // floor at y = 3, with the off-ladder marker above it.
+    // the enemy turns at and the player jumps onto. The ladder at x = 3.5 to 4.5 climbs past a landing
+    // beside an upper floor at y = 3 onto a second ladder, with the off-ladder marker above it.
     public static void Terrain()
     {
         Box("Floor", -10, -1, 24, 1, Ground);
@@ -166,6 +166,7 @@ public class Level
         Box("Fence", -2, 0, 0.5f, 1, Ground);
         Box("Lower floor", 14, -3, 6, 1, Ground);
         Ladder(3.5f, 0, 3.2f, 3);
+        Box("Upper ladder", 3.5f, 3.2f, 1, 2.3f, Ladders, true);
         Box("Upper floor", 4.5f, 2.5f, 4.5f, 0.5f, Ground);
         Box("Off-ladder marker", 3.5f, 4.2f, 1, 0.2f, OffLadder, true);
         Box("Camera cue zone", -9, 0, 2, 3, 0, true).gameObject.AddComponent<CameraCueZone>().zoomLevel = 3;

@@ -1,5 +1,6 @@
 // The stand-in host: plays the level from commands typed on standard input.
 using System;
+using System.Linq;
 using ControlFreak2;
 using Spine.Unity;
 using UnityEngine;
@@ -66,6 +67,7 @@ public static class Program
         return $"t={Time.time:0.00}s player {(Vector2)player.transform.position} {player.currentState} facing {facing} [{Animation(player)}]"
             + $" | enemy {(Vector2)level.enemy.transform.position} {level.enemy.currentState} [{Animation(level.enemy)}]"
             + $" | bertha {(Vector2)level.bertha.transform.position} | camera {(Vector2)level.camera.transform.position} size {level.camera.orthographicSize:0.00}"
-            + $" | score {GameManager.instance.score} | paused {GameManager.instance.isPaused} | game over {GameManager.instance.gameOver}";
+            + $" | score {GameManager.instance.score} | paused {GameManager.instance.isPaused} | game over {GameManager.instance.gameOver}"
+            + $" | effects: {string.Join(", ", EngineLoop.objects.Where(o => o.activeSelf && o.name.Contains("VFX")).Select(o => o.name))}";
     }
 }

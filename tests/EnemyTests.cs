@@ -37,17 +37,16 @@ public class EnemyTests : Scene
     {
         Level.Terrain();
         var enemy = Level.Enemy(1, 0.5f);
-        int frames = 0;
-        while (enemy.currentState != CharacterStates.Climbing && frames++ < 60 * 30) Play(1);
+        PlayUntil(() => enemy.currentState == CharacterStates.Climbing);
         Assert.Equal(4f, enemy.transform.position.x, 3);
         Assert.Equal("move up/down", Track(enemy));
 
         float highest = 0;
-        while (enemy.currentState == CharacterStates.Climbing && frames++ < 60 * 60)
+        PlayUntil(() =>
         {
-            Play(1);
             highest = Mathf.Max(highest, enemy.transform.position.y);
-        }
+            return enemy.currentState != CharacterStates.Climbing;
+        });
         Assert.InRange(highest, 4.2f, 4.3f); // the marker's bottom
         Play(30);
         Assert.Equal(CharacterStates.Walking, enemy.currentState);

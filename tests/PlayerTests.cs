@@ -82,8 +82,8 @@ public class PlayerTests : Scene
         Assert.Equal(0f, Feet(player), 3);
         Assert.True(player.transform.position.x < 3);
 
-        while (!controller.collisions.ladderDetected) Play(1, x: 1);
-        while (Feet(player) < 3) Play(1, y: 1);
+        PlayUntil(() => controller.collisions.ladderDetected, x: 1);
+        PlayUntil(() => Feet(player) > 3, y: 1);
         Play(30, x: 1);
         Assert.False(controller.onLadder);
         Assert.Equal(CharacterStates.Walking, player.currentState);
@@ -96,19 +96,16 @@ public class PlayerTests : Scene
     {
         Level.Terrain();
         var player = PlayerOnFloor(4);
-        while (Feet(player) < 3.2f) Play(1, y: 1);
-        Play(30);
+        PlayUntil(() => Feet(player) > 3.5f, y: 1);
+        Assert.Equal(CharacterStates.Climbing, player.currentState); // onto the upper ladder
+        PlayUntil(() => Feet(player) > 5.5f, y: 1);
+        Play(60);
         Assert.Equal(CharacterStates.Idle, player.currentState);
-        Assert.Equal(3f, Feet(player), 3);
+        Assert.Equal(3f, Feet(player), 3); // back down on the landing
 
         Play(120, y: -1);
         Assert.Equal(CharacterStates.Idle, player.currentState);
         Assert.Equal(0f, Feet(player), 3);
-
-        Level.Box("Next ladder", 3.5f, 3.2f, 1, 3, Level.Ladders, true);
-        Play(120, y: 1);
-        Assert.Equal(CharacterStates.Climbing, player.currentState);
-        Assert.True(Feet(player) > 4);
     }
 
     [Fact]

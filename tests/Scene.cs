@@ -25,6 +25,12 @@ public abstract class Scene : IDisposable
 
     protected static void Play(int frames, float x = 0, float y = 0) => Program.Play(frames, x, y);
 
+    // Plays frames until done, for at most thirty seconds.
+    protected static void PlayUntil(Func<bool> done, float x = 0, float y = 0)
+    {
+        for (int frames = 0; frames < 60 * 30 && !done(); frames++) Play(1, x, y);
+    }
+
     // A floor whose top is y = 0 from x = -10 to 10, with a player standing on it at x.
     protected static Character2D PlayerOnFloor(float x = 0)
     {
