@@ -96,9 +96,13 @@ public class PlayerTests : Scene
     {
         Level.Terrain();
         var player = PlayerOnFloor(4);
-        PlayUntil(() => Feet(player) > 3.5f, y: 1);
-        Assert.Equal(CharacterStates.Climbing, player.currentState); // onto the upper ladder
-        PlayUntil(() => Feet(player) > 5.5f, y: 1);
+        bool letGo = false;
+        PlayUntil(() =>
+        {
+            letGo |= Feet(player) > 1 && player.currentState != CharacterStates.Climbing;
+            return Feet(player) > 5.5f;
+        }, y: 1);
+        Assert.False(letGo); // past the first ladder's top at 3.2 straight on up the next one
         Play(60);
         Assert.Equal(CharacterStates.Idle, player.currentState);
         Assert.Equal(3f, Feet(player), 3); // back down on the landing
