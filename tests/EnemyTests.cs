@@ -22,8 +22,8 @@ public class EnemyTests : Scene
         for (int i = 0; i < 60 * 20; i++)
         {
             Play(1);
-            least = Mathf.Min(least, enemy.transform.position.x);
-            most = Mathf.Max(most, enemy.transform.position.x);
+            least = System.Math.Min(least, enemy.transform.position.x);
+            most = System.Math.Max(most, enemy.transform.position.x);
             facedLeft |= skeleton.FlipX;
         }
         Assert.InRange(most, 9.4f, 10f);
@@ -44,7 +44,7 @@ public class EnemyTests : Scene
         float highest = 0;
         PlayUntil(() =>
         {
-            highest = Mathf.Max(highest, enemy.transform.position.y);
+            highest = System.Math.Max(highest, enemy.transform.position.y);
             return enemy.currentState != CharacterStates.Climbing;
         });
         Assert.InRange(highest, 4.2f, 4.3f); // the marker's bottom

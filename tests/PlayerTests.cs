@@ -42,7 +42,7 @@ public class PlayerTests : Scene
         Play(1);
         Assert.Equal("jump", Track(player));
         Assert.Contains("jump at pitch 1.00", Output);
-        for (int i = 0; i < 60; i++) { Play(1); top = Mathf.Max(top, Feet(player)); }
+        for (int i = 0; i < 60; i++) { Play(1); top = System.Math.Max(top, Feet(player)); }
         Assert.InRange(top, 3.8f, 4.05f); // jumpHeight
         Assert.Equal(CharacterStates.Idle, player.currentState);
         Assert.Contains("landing at pitch 1.00", Output);
