@@ -53,12 +53,12 @@ public static class Program
         CF2Input.SetAxis("Vertical", 0);
     }
 
-    public static string Animation(Component owner)
-    {
-        var state = owner.GetComponent<SkeletonAnimation>().state;
-        string Name(int track) => state.GetCurrent(track)?.animation.Name ?? "-";
-        return state.GetCurrent(1) == null ? Name(0) : Name(0) + " + " + Name(1);
-    }
+    // The animation playing on a track, or null.
+    public static string Track(Component owner, int track = 0) =>
+        owner.GetComponent<SkeletonAnimation>().state.GetCurrent(track)?.animation.Name;
+
+    static string Animation(Component owner) =>
+        Track(owner, 1) == null ? Track(owner) ?? "-" : Track(owner) + " + " + Track(owner, 1);
 
     static string Status(Level level)
     {

@@ -41,8 +41,7 @@ public abstract class Scene : IDisposable
         return player;
     }
 
-    protected static string Track(Component owner, int track = 0) =>
-        owner.GetComponent<Spine.Unity.SkeletonAnimation>().state.GetCurrent(track)?.animation.Name;
+    protected static string Track(Component owner, int track = 0) => Program.Track(owner, track);
 
     protected static float Feet(Character2D character) => character.characterFoot.position.y;
 }
