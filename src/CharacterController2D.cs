@@ -81,11 +81,6 @@ public class CharacterController2D : RaycastController
         collisions.Reset();
         UpdateRaycastOrigins();
 
-        //if the player was not grounded last frame, but is now (just landed)
-        if (!collisions.wasGroundedLastFrame && collisions.below) {
-            collisions.isGroundedThisFrame = true;
-        }
-
         // A zero axis skips its rays entirely, so flags for that side stay false this frame.
         if (velocity.x != 0)
         {
@@ -97,6 +92,11 @@ public class CharacterController2D : RaycastController
         if (velocity.y != 0)
         {
             VerticalCollisions (ref velocity);
+        }
+
+        //if the player was not grounded last frame, but is now (just landed)
+        if (!collisions.wasGroundedLastFrame && collisions.below) {
+            collisions.isGroundedThisFrame = true;
         }
 
         transform.Translate (velocity);
@@ -181,7 +181,7 @@ public class CharacterController2D : RaycastController
                 // of 0.006 snaps, and an offset of 0.3 moves 0.01 toward the centre.
                 if (Mathf.Abs(ladderPositionOffset) < Time.deltaTime * ladderAlignmentRate)
                 {
-                    transform.Translate(-ladderPositionOffset, 0, transform.position.z);
+                    transform.Translate(-ladderPositionOffset, 0, 0);
                     centerdOnLadder = true;
                 }
                 else
@@ -192,7 +192,7 @@ public class CharacterController2D : RaycastController
             
             if (inputManager.inputYAxisUp)
             {
-                    transform.Translate(0, velocity.y, transform.position.z);
+                    transform.Translate(0, velocity.y, 0);
                 
 
                 float topOfCurrentLadder = myLadder.transform.position.y + myLadder.offset.y + myLadder.transform.lossyScale.y * myLadder.size.y / 2f;
@@ -220,7 +220,7 @@ public class CharacterController2D : RaycastController
             }
             else if (inputManager.inputYAxisDown)
             {
-                transform.Translate(0, velocity.y, transform.position.z);
+                transform.Translate(0, velocity.y, 0);
 
                 float bottomOfCurrentLadder = myLadder.transform.position.y + myLadder.offset.y - myLadder.transform.lossyScale.y * myLadder.size.y / 2f;
                 if (bottomOfCurrentLadder >= character.characterFoot.position.y)

@@ -42,6 +42,7 @@ public class Enemy2D : Character2D {
 
     private bool isGrounded;
     private bool isBlocked;
+    private bool offLadderDetected;
 
     public Vector2 enemyVelocity;
 
@@ -206,12 +207,13 @@ public class Enemy2D : Character2D {
         if (currentState == CharacterStates.Eating) return;
 
         Vector2 originPoint = transform.position; ;
-        // Hitting the off-ladder mask below reverses the climb, so the enemy bounces at the
+        // First touching the off-ladder mask below reverses the climb, so the enemy bounces at the
         // ladder's end.
         bool DetectOffLadder = Physics2D.Linecast(originPoint, originPoint + (Vector2.down), OffLadderMask);
         
-        if (DetectOffLadder)
+        if (DetectOffLadder && !offLadderDetected)
             vDirection *= -1;
+        offLadderDetected = DetectOffLadder;
         
 		float VerticalWalkVector = Vector2.up.y * vDirection * climbSpeed;
 
@@ -378,7 +380,7 @@ public class Enemy2D : Character2D {
     {
         if (enemyController.myLadder)
         {
-            transform.position = new Vector2(enemyController.myLadder.transform.position.x, transform.position.y);
+            transform.position = new Vector3(enemyController.myLadder.transform.position.x, transform.position.y, transform.position.z);
         }
     }
 

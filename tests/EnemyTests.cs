@@ -71,6 +71,15 @@ public class EnemyTests : Scene
         float y = enemy.transform.position.y;
         Play(30);
         Assert.True(enemy.transform.position.y < y - 1);
+
+        // A long frame carries the climb deep into reach of a marker below; it turns back up once.
+        Level.Box("Off-ladder marker", 3.5f, 0.5f, 1, 0.2f, Level.OffLadder, true);
+        Play(5);
+        EngineLoop.Frame(1 / 20f);
+        float lowest = enemy.transform.position.y;
+        Play(40);
+        Assert.InRange(lowest, 1.55f, 1.65f);
+        Assert.True(enemy.transform.position.y > lowest + 1);
     }
 
     [Fact]

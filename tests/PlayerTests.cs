@@ -37,13 +37,16 @@ public class PlayerTests : Scene
     {
         var player = PlayerOnFloor(9);
         Level.Box("Low floor", 10, -4, 5, 1, Level.Ground);
+        var controller = player.GetComponent<CharacterController2D>();
         float top = 0;
+        bool landed = false;
         CF2Input.PressButton("Jump");
         Play(1);
         Assert.Equal("jump", Track(player));
         Assert.Contains("jump at pitch 1.00", Output);
-        for (int i = 0; i < 60; i++) { Play(1); top = System.Math.Max(top, Feet(player)); }
+        for (int i = 0; i < 60; i++) { Play(1); top = System.Math.Max(top, Feet(player)); landed |= controller.collisions.isGroundedThisFrame; }
         Assert.InRange(top, 3.8f, 4.05f); // jumpHeight
+        Assert.True(landed);
         Assert.Equal(CharacterStates.Idle, player.currentState);
         Assert.Contains("landing at pitch 1.00", Output);
 
@@ -96,6 +99,7 @@ public class PlayerTests : Scene
     {
         Level.Terrain();
         var player = PlayerOnFloor(4);
+        player.transform.position += new Vector3(0, 0, 1); // climbing keeps the character's depth
         bool letGo = false;
         PlayUntil(() =>
         {
@@ -106,10 +110,12 @@ public class PlayerTests : Scene
         Play(60);
         Assert.Equal(CharacterStates.Idle, player.currentState);
         Assert.Equal(3f, Feet(player), 3); // back down on the landing
+        Assert.Equal(1f, player.transform.position.z);
 
         Play(120, y: -1);
         Assert.Equal(CharacterStates.Idle, player.currentState);
         Assert.Equal(0f, Feet(player), 3);
+        Assert.Equal(1f, player.transform.position.z);
     }
 
     [Fact]
