@@ -147,7 +147,7 @@ using ControlFreak2;
 				velocity.y = 0;
 				break;
 			case CharacterStates.Death:
-				Instantiate(deathVFX, new Vector3(transform.position.x, transform.position.y, transform.position.z), Quaternion.identity);
+				Instantiate(deathVFX, transform.position, Quaternion.identity);
 				var mask = controller.collisionMask;
 				// A mask ANDed with its own complement is always 0. The body loses all collision
 				// and ladder layers and falls through the level.
@@ -269,7 +269,7 @@ using ControlFreak2;
 		{
 			SetState(CharacterStates.Falling);
 			// Falling without a jump drops straight down.
-			velocity.x = 0 * 0.0f;
+			velocity.x = 0;
 			velocity.y += gravity * Time.deltaTime;
 			controller.Move(velocity * Time.deltaTime);
 		}

@@ -206,7 +206,7 @@ public class Enemy2D : Character2D {
     {
         if (currentState == CharacterStates.Eating) return;
 
-        Vector2 originPoint = transform.position; ;
+        Vector2 originPoint = transform.position;
         // First touching the off-ladder mask below reverses the climb, so the enemy bounces at the
         // ladder's end.
         bool DetectOffLadder = Physics2D.Linecast(originPoint, originPoint + (Vector2.down), OffLadderMask);
